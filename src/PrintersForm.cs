@@ -76,14 +76,14 @@ namespace SelbeVan
 			float printableHeight = ev.PageSettings.PrintableArea.Height;
 			float LinesPerPage = font.GetHeight();
 			int Xpos = 40, TopM = 30, Ypos = 40;
-			// The first line sits 70 units down; once Ypos reaches the printable height the page
-			// ends, and the next call resumes after the last drawn line.
+			// The first line sits 70 units down; once Ypos reaches the printable height while lines
+			// remain, the page ends, and the next call resumes after the last drawn line.
 			for (int i=iNoOfLinePrinted; i < iLineCount; ++i)
 			{
 
 				graphics.DrawString(sLines[i], font, black, Xpos, TopM + Ypos,format);
 				Ypos += (int)LinesPerPage;
-				if (Ypos >= printableHeight)
+				if (Ypos >= printableHeight && i + 1 < iLineCount)
 				{
 					ev.HasMorePages = true;
 					Ypos = 0;					

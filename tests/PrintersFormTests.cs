@@ -51,6 +51,7 @@ namespace SelbeVan.Tests
 			Print(sFile, "FilePrinter");
 			Assert.False(File.Exists(sFile));
 			Assert.Matches(@"alpha one\s+beta\s+two\s+gamma three", Run("ps2ascii", sPrintedFile));
+			Assert.Contains("%%Pages: 3", File.ReadAllText(sPrintedFile));
 		}
 
 		[Fact]
