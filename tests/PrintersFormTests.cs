@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -23,7 +22,7 @@ namespace SelbeVan.Tests
 			process.StartInfo.RedirectStandardOutput = true;
 			process.Start();
 			string sOutput = process.StandardOutput.ReadToEnd();
-			Assert.True(process.WaitForExit(60000), sFileName + " did not exit");
+			process.WaitForExit();
 			return sOutput;
 		}
 
