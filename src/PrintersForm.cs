@@ -76,25 +76,28 @@ namespace SelbeVan
 			float printableHeight = ev.PageSettings.PrintableArea.Height;
 			float LinesPerPage = font.GetHeight();
 			int Xpos = 40, TopM = 30, Ypos = 40;
-			// The first line sits 70 units down; once Ypos reaches the printable height while lines
-			// remain, the page ends, and the next call resumes after the last drawn line.
+			// The first line sits 70 units down; once the next line would pass the printable height
+			// while lines remain, the page ends, and the next call resumes after the last drawn line.
 			for (int i=iNoOfLinePrinted; i < iLineCount; ++i)
 			{
 
 				graphics.DrawString(sLines[i], font, black, Xpos, TopM + Ypos,format);
 				Ypos += (int)LinesPerPage;
-				if (Ypos >= printableHeight && i + 1 < iLineCount)
+				if (TopM + Ypos + LinesPerPage > printableHeight && i + 1 < iLineCount)
 				{
 					ev.HasMorePages = true;
 					Ypos = 0;					
 					iNoOfLinePrinted = i + 1;
-					return;
+					break;
 				}
 				else
 				{
 					ev.HasMorePages = false;
 				}
 			}
+			font.Dispose();
+			black.Dispose();
+			format.Dispose();
 		}
 		
 		private void PrintersForm_Load(object sender, EventArgs e)
@@ -131,6 +134,7 @@ namespace SelbeVan
 			}
 			catch (Exception)
 			{
+				Environment.ExitCode = 1;
 			}
 			
 			Application.Exit();

@@ -21,7 +21,7 @@ namespace SelbeVan
 				{
 					return;
 				}
-				if (argv.Length > 0 && !String.IsNullOrEmpty(argv[0]))
+				if (argv.Length > 0 && !String.IsNullOrEmpty(argv[0]) && argv[0].Contains("*"))
 				{
 					Application.EnableVisualStyles();
 					Application.SetCompatibleTextRenderingDefault(false);
