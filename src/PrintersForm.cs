@@ -71,8 +71,7 @@ namespace SelbeVan
 			Graphics graphics = ev.Graphics;
 			SolidBrush black = new SolidBrush(Color.Black);
 			Font font = new Font("Courier New", 8);			
-			ev.PageSettings.PaperSize = new PaperSize("A4", (int)850, (int)1100);
-			float printableWidth = ev.PageSettings.PrintableArea.Width;
+			ev.PageSettings.PaperSize = new PaperSize("A4", 850, 1100);
 			float printableHeight = ev.PageSettings.PrintableArea.Height;
 			float LinesPerPage = font.GetHeight();
 			int Xpos = 40, TopM = 30, Ypos = 40;
@@ -119,7 +118,6 @@ namespace SelbeVan
 					// StandardPrintController prints without the progress dialog the default
 					// controller shows.
 					printDocumentControl.PrintController = new StandardPrintController();
-					string dir = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 					printDocumentControl.PrinterSettings.PrinterName = sPrinterName;
 					printDocumentControl.Print();
 					printDocumentControl.Dispose();

@@ -26,9 +26,8 @@ namespace SelbeVan
 					Application.EnableVisualStyles();
 					Application.SetCompatibleTextRenderingDefault(false);
 
-					string str = argv[0];
 					// The single argument carries the file path and printer name separated by '*'.
-					string[] args = str.Split('*');
+					string[] args = argv[0].Split('*');
 					Application.Run(new PrintersForm(args));
 				}
 				else
