@@ -65,15 +65,15 @@ namespace SelbeVan
 		}
 		private void printDocumentControl_PrintPage(object sender, PrintPageEventArgs ev)
 		{
-			float[] partition = { 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80 };
+			float[] tabStops = { 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80, 80 };
 			StringFormat format = new StringFormat();
-			format.SetTabStops(0, partition);
+			format.SetTabStops(0, tabStops);
 			Graphics graphics = ev.Graphics;
 			SolidBrush black = new SolidBrush(Color.Black);
 			Font font = new Font("Courier New", 8);			
 			ev.PageSettings.PaperSize = new PaperSize("A4", 850, 1100);
 			float printableHeight = ev.PageSettings.PrintableArea.Height;
-			float LinesPerPage = font.GetHeight();
+			float LineHeight = font.GetHeight();
 			int Xpos = 40, TopM = 30, Ypos = 40;
 			// The first line sits 70 units down; once the next line would pass the printable height
 			// while lines remain, the page ends, and the next call resumes after the last drawn line.
@@ -81,8 +81,8 @@ namespace SelbeVan
 			{
 
 				graphics.DrawString(sLines[i], font, black, Xpos, TopM + Ypos,format);
-				Ypos += (int)LinesPerPage;
-				if (TopM + Ypos + LinesPerPage > printableHeight && i + 1 < iLineCount)
+				Ypos += (int)LineHeight;
+				if (TopM + Ypos + LineHeight > printableHeight && i + 1 < iLineCount)
 				{
 					ev.HasMorePages = true;
 					Ypos = 0;					
@@ -102,11 +102,11 @@ namespace SelbeVan
 		private void PrintersForm_Load(object sender, EventArgs e)
 		{
 			Button btn = new Button();
-			btn.Click += new EventHandler(this.btnPrin_Click);
+			btn.Click += new EventHandler(this.btnPrint_Click);
 			btn.PerformClick();
 		}
 
-		private void btnPrin_Click(object sender, EventArgs e)
+		private void btnPrint_Click(object sender, EventArgs e)
 		{
 			try
 			{
